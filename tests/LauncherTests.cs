@@ -12,7 +12,7 @@ public class LauncherTests
 
     string Jar() { string jar = Path.Combine(dir, "GSP-Configurator.jar"); File.WriteAllText(jar, ""); return jar; }
 
-    // A Java folder whose javaw.exe writes its arguments and its folder to javaw.log.
+    // A Java folder whose javaw.exe writes its arguments and its folder to javaw.exe.log beside it.
     string Java(bool runnable)
     {
         string bin = Directory.CreateDirectory(Path.Combine(dir, "jdk", "bin")).FullName;
